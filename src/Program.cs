@@ -87,9 +87,9 @@ namespace Snake_2._0
 
                 //HARD GETTER
                 bool hardmode = false;
+                Console.Clear();
                 do
                 {
-                    Console.Clear();
                     Console.WriteLine("Would you like the game to get harder? (y/n)");
                     try
                     {
@@ -143,9 +143,9 @@ namespace Snake_2._0
 
                 // Cleared because the speed-up prompt left ok true.
                 ok = false;
+                Console.Clear();
                 do
                 {
-                    Console.Clear();
                     Console.WriteLine("Would you like the map to be small, medium, or large?");
                     try
                     {
@@ -203,8 +203,11 @@ namespace Snake_2._0
                 bool died = false;
                 // The window is set to exactly the board size, so the border loops below draw
                 // along its outer rows and columns.
-                Console.WindowHeight = H;
-                Console.WindowWidth = W;
+                if (OperatingSystem.IsWindows())
+                {
+                    Console.WindowHeight = H;
+                    Console.WindowWidth = W;
+                }
 
  
                 Pixel player = new Pixel();
