@@ -59,9 +59,12 @@ namespace Snake_2._0.Tests
         public void ReversingKeyIsIgnoredAndTheWallEndsTheRound()
         {
             // A berry straight above the start would be eaten on the way up, so such a round is
-            // started again.
+            // started again, on a new server since the old one may still be exiting.
             while (Berry(StartRound()) is { x: 16, y: < 8 })
+            {
                 Tmux("kill-server");
+                socket += "-again";
+            }
             Send("Left", "Up");
             WaitFor(s =>
             {
@@ -104,7 +107,7 @@ namespace Snake_2._0.Tests
                 var head = Head(screen).Value;
                 var dir = (x: Math.Sign(head.x - last.x), y: Math.Sign(head.y - last.y));
                 last = head;
-                var now = Berry(Cells(screen).ToList());
+                var now = Berry(screen);
                 // Once the berry has moved it was eaten; the snake then runs on into a wall.
                 if (now != null && now != berry)
                     continue;
@@ -133,9 +136,9 @@ namespace Snake_2._0.Tests
             WaitFor(s => s.Contains(prompt) && !s.Contains("Welcome to Snake!"));
         }
 
-        // Starts the game, keeps every preset (easy, no speed-up, small) and returns the cells of
-        // the first frame with the head on it.
-        List<(int x, int y, char colour)> StartRound()
+        // Starts the game, keeps every preset (easy, no speed-up, small) and returns the first
+        // frame with the head on it, captured with colours.
+        string StartRound()
         {
             Start();
             Send("Enter");
@@ -143,7 +146,7 @@ namespace Snake_2._0.Tests
             Send("Enter");
             WaitFor(s => s.Contains("small, medium, or large"));
             Send("Enter");
-            return Cells(WaitFor(s => Head(s) != null, true)).ToList();
+            return WaitFor(s => Head(s) != null, true);
         }
 
         void Start()
@@ -212,9 +215,9 @@ namespace Snake_2._0.Tests
         }
 
         // The cyan cell inside the walls; the walls turn cyan too after the first frame.
-        static (int x, int y)? Berry(List<(int x, int y, char colour)> cells)
+        static (int x, int y)? Berry(string screen)
         {
-            return cells.Where(c => c.colour == 'c' && c.x > 0 && c.x < W - 1 && c.y > 0 && c.y < H - 1)
+            return Cells(screen).Where(c => c.colour == 'c' && c.x > 0 && c.x < W - 1 && c.y > 0 && c.y < H - 1)
                 .Select(c => ((int x, int y)?)(c.x, c.y)).FirstOrDefault();
         }
 
