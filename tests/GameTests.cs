@@ -51,7 +51,7 @@ namespace Snake_2._0.Tests
             {
                 string[] rows = s.Split('\n');
                 return rows[0].TrimEnd() == wall && rows[24].TrimEnd() == wall && rows[25].Trim() == ""
-                    && rows.Skip(1).Take(23).All(r => r.Length >= 50 && r[0] == '■' && r[49] == '■' && r.TrimEnd().Length == 50);
+                    && rows.Skip(1).Take(23).All(r => r.TrimEnd().Length == 50 && r[0] == '■' && r[49] == '■');
             });
         }
 
