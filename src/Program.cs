@@ -358,7 +358,7 @@ namespace Snake_2._0
 
                     //move snake
 
-                    now = DateTime.Now;//time stuff
+                    prev = DateTime.Now;//time stuff
                 
 
                     // Allows one direction change per tick, so two quick presses cannot reverse
@@ -373,9 +373,9 @@ namespace Snake_2._0
                     
                     
                     
-                        prev = DateTime.Now;
+                        now = DateTime.Now;
                     
-                        if (prev.Subtract(now).TotalMilliseconds > speedCoef)//delay length
+                        if (now.Subtract(prev).TotalMilliseconds > speedCoef)//delay length
                             break;
                     
                         if(Console.KeyAvailable)
